@@ -145,6 +145,7 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
                 else
                 {
                     strRes = "No record found";
+                    Page.Response.Write(strRes);
                 }
             }
 
