@@ -54,10 +54,10 @@ public class PageTests
     [Fact]
     public void FailureIsLoggedWithAnEmptyBodyAndTheRequestMasked()
     {
-        string log = Site + "Logs/FE.log";
-        int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
+        File.Delete(Site + "Logs/FE.log");
+        File.Delete(Site + "Logs/ErrorLog.log");
         Assert.Equal("", Get("DBIP=127.0.0.1&DBName=ft&DBUID=ft&DBPWD=wrong-secret&DealerId=D1&GroupId=G1"));
-        Assert.Contains("Access denied", File.ReadAllText(log).Substring(before));
+        Assert.Contains("Access denied", File.ReadAllText(Site + "Logs/FE.log"));
         string requests = File.ReadAllText(Site + "Logs/ErrorLog.log");
         Assert.Contains("DBPWD=****&DealerId=D1", requests);
         Assert.DoesNotContain("wrong-secret", requests);
