@@ -113,6 +113,7 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string connectionString = string.Empty;
 
+                if (Array.IndexOf(ConfigManager.ALLOWED_DBIP.Split(','), DBIP) < 0) throw new UnauthorizedAccessException("Database server not allowed: " + DBIP);
                 SqlConnectionStringBuilder csBuilder = new SqlConnectionStringBuilder();
                 csBuilder.DataSource = DBIP;
                 csBuilder.InitialCatalog = DBName;

@@ -62,6 +62,8 @@ public class PageTests
         Assert.Contains("DBPWD=****&DealerId=D1", requests);
         Assert.DoesNotContain("wrong-secret", requests);
         Assert.Equal("", Get("type=2&enct=not-base64"));
+        Assert.Equal("", Get(Db.Replace("127.0.0.1", "localhost") + "&DealerId=D1&GroupId=G1"));
+        Assert.Contains("Database server not allowed: localhost", File.ReadAllText(Site + "Logs/FE.log"));
     }
 
     [Fact]

@@ -8,5 +8,10 @@ namespace FT.GenericBL
         {
             get { return ConfigurationManager.AppSettings["WAVE_API_KEY"]; }
         }
+
+        public static string ALLOWED_DBIP
+        {
+            get { return ConfigurationManager.AppSettings["ALLOWED_DBIP"]; }
+        }
     }
 }
