@@ -153,6 +153,8 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
             catch (Exception ex)
             {
                 FT.LogWriter.WriteLog("RetriveTransactionLogDetail.aspx", "Page_Load", ex.ToString(), "FE");
+                Page.Response.StatusCode = 500;
+                return false;
             }
         }
         return true;

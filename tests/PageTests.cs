@@ -21,6 +21,12 @@ public class PageTests
             return web.DownloadString("http://127.0.0.1:8080/RetriveTransactionLogDetail.aspx?" + query);
     }
 
+    static void AssertFails(string query)
+    {
+        WebException failure = Assert.Throws<WebException>(() => Get(query));
+        Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)failure.Response).StatusCode);
+    }
+
     [Fact]
     public void PlainRequestAnswersTheDealersRows()
     {
@@ -52,17 +58,17 @@ public class PageTests
     }
 
     [Fact]
-    public void FailureIsLoggedWithAnEmptyBodyAndTheRequestMasked()
+    public void FailureIsLoggedAsAServerErrorWithTheRequestMasked()
     {
         File.Delete(Site + "Logs/FE.log");
         File.Delete(Site + "Logs/ErrorLog.log");
-        Assert.Equal("", Get("DBIP=127.0.0.1&DBName=ft&DBUID=ft&DBPWD=wrong-secret&DealerId=D1&GroupId=G1"));
+        AssertFails("DBIP=127.0.0.1&DBName=ft&DBUID=ft&DBPWD=wrong-secret&DealerId=D1&GroupId=G1");
         Assert.Contains("Access denied", File.ReadAllText(Site + "Logs/FE.log"));
         string requests = File.ReadAllText(Site + "Logs/ErrorLog.log");
         Assert.Contains("DBPWD=****&DealerId=D1", requests);
         Assert.DoesNotContain("wrong-secret", requests);
-        Assert.Equal("", Get("type=2&enct=not-base64"));
-        Assert.Equal("", Get(Db.Replace("127.0.0.1", "localhost") + "&DealerId=D1&GroupId=G1"));
+        AssertFails("type=2&enct=not-base64");
+        AssertFails(Db.Replace("127.0.0.1", "localhost") + "&DealerId=D1&GroupId=G1");
         Assert.Contains("Database server not allowed: localhost", File.ReadAllText(Site + "Logs/FE.log"));
     }
 
