@@ -25,6 +25,8 @@ public class PageTests
     {
         WebException failure = Assert.Throws<WebException>(() => Get(query));
         Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)failure.Response).StatusCode);
+        using (StreamReader body = new StreamReader(failure.Response.GetResponseStream()))
+            Assert.Equal("", body.ReadToEnd());
     }
 
     [Fact]
