@@ -50,12 +50,12 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
         {
             try
             {
-                String sType = System.Convert.ToString(Request.QueryString["type"]);
+                String sType = Request.QueryString["type"];
                 if (sType == "1" || sType == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string strEnct = System.Convert.ToString(Request.QueryString["enct"]);
+                        string strEnct = Request.QueryString["enct"];
                         if (sType == "1")
                         {
                             string strURL = string.Empty;
@@ -105,7 +105,7 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
                 {
                     for (int intI = 0; intI < strcolSeq.Length; intI++)
                     {
-                        dtNew.Columns.Add(strcolSeq[intI].Trim().ToString());
+                        dtNew.Columns.Add(strcolSeq[intI].Trim());
                     }
 
                 }
@@ -134,11 +134,11 @@ public partial class FrontEnd_RetriveTransactionLogDetail : System.Web.UI.Page
                         for (int intK = 0; intK < strcolSeq.Length; intK++)
                         {
 
-                            dtNew.Rows[intI][strcolSeq[intK].Trim().ToString()] = dsRes.Tables[0].Rows[intI][strcolSeq[intK].Trim().ToString()];
+                            dtNew.Rows[intI][strcolSeq[intK].Trim()] = dsRes.Tables[0].Rows[intI][strcolSeq[intK].Trim()];
 
                         }
                     }
-                    strRes = ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                    strRes = ProcessDataTable(dtNew, colsep, rowsep);
                     Page.Response.Write(strRes);
                     return true;
 
